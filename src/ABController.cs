@@ -78,7 +78,7 @@ public class ABController : MonoBehaviour
         // that reads as 0, keeps the scene's text.
         if (PlayerPrefs.GetInt("lang") == 1)
         {
-            Pause.GetComponentInChildren<TMPro.TMP_Text>().text = "Menu";
+            Pause.GetComponentInChildren<TMPro.TMP_Text>(true).text = "Menu";
         }
     }
 
