@@ -98,7 +98,8 @@ public static class Host
             if (Scenes.Cutscene.isPlaying) s.AppendLine($"cutscene {Scenes.Cutscene.time:0.0}/{Scenes.Cutscene.duration:0}s");
             var ab = Scenes.Applebloom;
             var body = ab.GetComponent<Rigidbody>();
-            string state = body.isKinematic ? (ab.transform.parent != null ? "carried by " + ab.transform.parent.name : "down") : "standing";
+            string state = body.isKinematic ? (ab.transform.parent != null ? "carried by " + ab.transform.parent.name : "down")
+                : Physics.Raycast(ab.transform.position + Vector3.down, Vector3.down, out _, 0.6f) ? "standing" : "in the air";
             string[] ingredients = { "egg", "flour", "sugar", "butter", "dough" };
             var held = new List<string>();
             if (Scenes.ItemPoint.transform.childCount > 0)
@@ -108,7 +109,7 @@ public static class Host
                 held.Add(item == "Bowl" ? $"bowl [{string.Join(", ", inside)}]" : Scenes.Views[5].activeSelf ? "raw pan" : Scenes.Views[6].activeSelf ? "baked pan" : item);
             }
             if (Scenes.Plate.activeSelf) held.Add($"plate of {Scenes.Plate.GetComponentsInChildren<Transform>().Length - 1} cupcakes");
-            s.AppendLine($"Applebloom at {ab.transform.position}, {state}, face {Face(Scenes.FaceMaterial.GetVector("_Offset"))}, holds {(held.Count > 0 ? string.Join(" and ", held) : "nothing")}");
+            s.AppendLine($"Applebloom at {ab.transform.position} facing {ab.transform.rotation.eulerAngles.y:0}°, {state}, face {Face(Scenes.FaceMaterial.GetVector("_Offset"))}, holds {(held.Count > 0 ? string.Join(" and ", held) : "nothing")}");
             s.AppendLine($"mixer: {Station(Scenes.Mixer, "BowlPoint")}; oven: {Station(Scenes.Oven, "PanPoint")}");
             foreach (var head in Scenes.Heads)
             {

@@ -162,7 +162,7 @@ public static class Scenes
         var ab = Applebloom.AddComponent<ABController>();
         ab.Set("fadeOut", fade).Set("Pause", PauseMenu).Set("MusicSource", Music).Set("pinkieSpeech", speech).Set("anim", anim)
             .Set("music120", clip["music120"]).Set("music140", clip["music140"]).Set("music160", clip["music160"])
-            .Set("speed", 12f).Set("jumpForce", 6f).Set("rotatesence", 1f).Set("NeckBone", neck.transform).Set("HeadBone", head.transform)
+            .Set("speed", 15f).Set("jumpForce", 6f).Set("rotatesence", 1f).Set("NeckBone", neck.transform).Set("HeadBone", head.transform)
             .Set("Cupcake", cupcake).Set("Plate", Plate).Set("CupcakesOnPlate", onPlate).Set("ItemPoint", ItemPoint.transform)
             .Set("ThrowSound", clip["throw"]).Set("KiaiSound", clip["kiai"]).Set("JumpSound", clip["jump"]).Set("FallSound", clip["fall"])
             .Set("SlideSound", clip["slide"]).Set("BowlPickSound", clip["bowl pick"]).Set("PanPickSound", clip["pan pick"]);

@@ -144,13 +144,11 @@ namespace UnityEngine
                     }
                     if (least < -Touch) continue;
                     touching.Add((a, b));
-                    if (!contacts.Contains((a, b)))
-                    {
-                        var relative = Velocity(ra) - Velocity(rb);
-                        Engine.Send(a.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = relative, collider = b });
-                        Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = -relative, collider = a });
-                    }
-                    if (least > 0f) Separate(a, b, Dynamic(ra) ? ra : null, Dynamic(rb) ? rb : null, Depth(a, b));
+                    var relative = Velocity(ra) - Velocity(rb);
+                    if (least > 0f) Separate(a, b, Dynamic(ra) ? ra : null, Dynamic(rb) ? rb : null, depth);
+                    if (contacts.Contains((a, b))) continue;
+                    Engine.Send(a.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = relative, collider = b });
+                    Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = -relative, collider = a });
                 }
             contacts = touching;
         }
