@@ -28,6 +28,7 @@ public static class Host
     /// <summary>Registers the scenes and loads Menu; returns the first block.</summary>
     public static string Start()
     {
+        Engine.Reset();
         Scenes.Register();
         SceneManager.LoadScene("Menu");
         Frames(1);

@@ -10,9 +10,6 @@ public abstract class Game
 {
     protected Game()
     {
-        PlayerPrefs.DeleteAll();
-        Time.timeScale = 1f;
-        Engine.QuitRequested = false;
         Random.InitState(1);
         Host.Start();
     }
