@@ -111,7 +111,7 @@ public static class Host
             }
             if (Scenes.Plate.activeSelf) held.Add($"plate of {Scenes.Plate.GetComponentsInChildren<Transform>().Length - 1} cupcakes");
             s.AppendLine($"Applebloom at {ab.transform.position} facing {ab.transform.rotation.eulerAngles.y:0}°, {state}, face {Face(Scenes.FaceMaterial.GetVector("_Offset"))}, holds {(held.Count > 0 ? string.Join(" and ", held) : "nothing")}");
-            s.AppendLine($"mixer: {Station(Scenes.Mixer, "BowlPoint")}; oven: {Station(Scenes.Oven, "PanPoint")}");
+            s.AppendLine($"mixer: {Station(Scenes.Mixer, "BowlPoint")}; oven: {Station(Scenes.Oven, "PanPoint")}; bowl at {Scenes.Bowl.transform.position}, pan at {Scenes.Pan.transform.position}");
             foreach (var head in Scenes.Heads)
             {
                 if (head == null) { s.AppendLine("hydra head: gone"); continue; }

@@ -13,7 +13,7 @@ public static class Scenes
 {
     public static readonly Dictionary<string, Button> Buttons = new Dictionary<string, Button>();
     public static Image Fade;
-    public static GameObject Applebloom, Bubble, PauseMenu, Plate, ItemPoint, Mixer, Oven;
+    public static GameObject Applebloom, Bubble, PauseMenu, Plate, ItemPoint, Mixer, Oven, Bowl, Pan;
     public static GameObject[] Faces, Views;
     public static TMP_Text PinkieText, PauseLabel;
     public static Material FaceMaterial;
@@ -177,7 +177,7 @@ public static class Scenes
 
         // The kitchen: the ingredients along the south and east, the mixer, pan, oven and table to the north.
         Solid("BowlCounter", V(4, 0.5f, -10), V(2, 1, 2));
-        var bowl = Obj("Bowl", V(4, 1.25f, -10));
+        var bowl = Bowl = Obj("Bowl", V(4, 1.25f, -10));
         bowl.AddComponent<Rigidbody>();
         Box(bowl, V(0.8f, 0.5f, 0.8f));
         Particles("BowlSpill", bowl);
@@ -194,7 +194,7 @@ public static class Scenes
         Particles("MixerParticles", Mixer);
         var mixer = Mixer.AddComponent<MixerControll>().Set("BowlPoint", Obj("BowlPoint", V(0, 1, 0), Mixer).transform);
         Solid("PanCounter", V(9, 0.5f, 10), V(2, 1, 2));
-        var pan = Obj("CupcakePan", V(9, 1.1f, 10));
+        var pan = Pan = Obj("CupcakePan", V(9, 1.1f, 10));
         pan.AddComponent<Rigidbody>();
         Box(pan, V(1, 0.2f, 1));
         Obj("RawCupcakes", Vector3.zero, pan, false);
@@ -213,18 +213,19 @@ public static class Scenes
         falling.AddComponent<FallingTrigger>();
         Obj("Respawn", V(2, 40, -4), falling);
 
-        // The hydra: four necks of four joints rising from beyond the kitchen; each head opens its
-        // mouth where a cupcake thrown from (0, 0) flies, W+A, A, W and W+D.
+        // The hydra: four necks of four joints rising at the kitchen's north-west; each head opens
+        // its mouth where a cupcake thrown from (0, 0) flies, W+A, A, W and W+D, and every head
+        // reaches the wandering points.
         var manager = Obj("HydraManager", Vector3.zero).AddComponent<HydraManager>();
         var wandering = new List<Transform>();
-        foreach (var at in new[] { V(-12, 7, 4), V(-6, 7, 12), V(2, 7, 14), V(10, 7, 12) })
+        foreach (var at in new[] { V(-1, 7, 5), V(-4, 7, 7), V(-3, 7, 4) })
         {
             var point = Obj("WanderingPoint", at);
             point.tag = "WanderingPoint";
             Box(point, V(1, 1, 1), true);
             wandering.Add(point.transform);
         }
-        Vector3[] bases = { V(-15.8f, 0, 14.6f), V(-21.45f, 0, -0.85f), V(-0.85f, 0, 21.45f), V(14.6f, 0, 15.8f) };
+        Vector3[] bases = { V(-10.83f, 0, 9.63f), V(-14.45f, 0, -0.85f), V(-0.85f, 0, 14.45f), V(9.63f, 0, 10.83f) };
         Vector3[] mouths = { V(-8, 5.3f, 6.8f), V(-10.45f, 5.3f, -0.85f), V(-0.85f, 5.3f, 10.45f), V(6.8f, 5.3f, 8) };
         var headObjects = new List<GameObject>();
         for (int i = 0; i < 4; i++)

@@ -10,7 +10,6 @@ public abstract class Game
 {
     protected Game()
     {
-        Random.InitState(1);
         Host.Start();
     }
 

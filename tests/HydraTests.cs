@@ -150,9 +150,11 @@ public class HydraTests : Game
         for (int i = 0; i < 6; i++) Run("wait 20", "Mouse0 1");
         Assert.False(Scenes.Plate.activeSelf);
 
-        Use(9, 8);
+        var bowl = Scenes.Bowl.transform;
+        RunUntil(() => bowl.parent == null && bowl.position.y < 1.5f && bowl.GetComponent<Rigidbody>().velocity.magnitude < 0.01f, 1200);
+        Use(bowl.position.x, bowl.position.z - 1.5f);
         Use(9, -8);
-        var bowl = Scenes.ItemPoint.transform.GetChild(0);
+        Assert.Equal(Scenes.ItemPoint.transform, bowl.parent);
         string thrown = Run("wait 10", "Mouse0 1");
         Assert.Contains("holds nothing", thrown);
         Assert.Contains("BowlSpill", thrown);

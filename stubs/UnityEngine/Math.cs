@@ -157,9 +157,10 @@ namespace UnityEngine
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
     }
 
+    /// <summary>Seeded the same at every start, so that typed input replays alike.</summary>
     public static class Random
     {
-        static System.Random rng = new System.Random();
+        static System.Random rng = new System.Random(0);
         public static void InitState(int seed) => rng = new System.Random(seed);
         /// <summary>The upper bound is excluded.</summary>
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
