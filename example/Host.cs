@@ -110,7 +110,7 @@ public static class Host
                 held.Add(item == "Bowl" ? $"bowl [{string.Join(", ", inside)}]" : Scenes.Views[5].activeSelf ? "raw pan" : Scenes.Views[6].activeSelf ? "baked pan" : item);
             }
             if (Scenes.Plate.activeSelf) held.Add($"plate of {Scenes.Plate.GetComponentsInChildren<Transform>().Length - 1} cupcakes");
-            s.AppendLine($"Applebloom at {ab.transform.position} facing {ab.transform.rotation.eulerAngles.y:0}°, {state}, face {Face(Scenes.FaceMaterial.GetVector("_Offset"))}, holds {(held.Count > 0 ? string.Join(" and ", held) : "nothing")}");
+            s.AppendLine($"Applebloom at {ab.transform.position} facing {Math.Round(ab.transform.rotation.eulerAngles.y) % 360}°, {state}, face {Face(Scenes.FaceMaterial.GetVector("_Offset"))}, holds {(held.Count > 0 ? string.Join(" and ", held) : "nothing")}");
             s.AppendLine($"mixer: {Station(Scenes.Mixer, "BowlPoint")}; oven: {Station(Scenes.Oven, "PanPoint")}; bowl at {Scenes.Bowl.transform.position}, pan at {Scenes.Pan.transform.position}");
             foreach (var head in Scenes.Heads)
             {

@@ -236,7 +236,7 @@ public static class Scenes
             var parent = origin;
             for (int j = 0; j < 4; j++) joints[j] = (parent = Obj("Joint" + j, j == 0 ? Vector3.zero : V(0, 5, 0), parent)).transform;
             var hydraHead = Obj("HydraHead" + (i + 1), Vector3.zero, parent);
-            Box(hydraHead, V(3, 3, 3), true);
+            Box(hydraHead, V(4, 4, 4), true);
             hydraHead.AddComponent<Rigidbody>().isKinematic = true;
             var target = Obj("HydraTarget" + (i + 1), bases[i] + V(0, 15, 0));
             var ik = origin.AddComponent<IKDP>().Set("Target", target.transform).Set("Joint", joints).Set("Smooth", 40f).Set("Tolerance", 0.05f);
