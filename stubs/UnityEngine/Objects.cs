@@ -34,12 +34,8 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var source = original as GameObject ?? (original as Component).gameObject;
-            var copy = Engine.Clone(source, position, rotation);
-            return copy as T ?? copy.GetComponent(original.GetType()) as T;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            Engine.Clone(original as GameObject, position, rotation) as T;
 
         public static T FindObjectOfType<T>() where T : Object => FindFirstObjectByType<T>();
 
@@ -98,7 +94,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        internal Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         /// <summary>Itself first, then its children depth first; inactive objects are skipped.</summary>
@@ -180,7 +175,6 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
         public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
         /// <summary>Moves in the transform's own space.</summary>
         public void Translate(Vector3 translation) => position += rotation * translation;

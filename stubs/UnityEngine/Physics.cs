@@ -54,15 +54,11 @@ namespace UnityEngine
     public class Collision
     {
         public Vector3 relativeVelocity { get; internal set; }
-        public Collider collider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
-        public Collider collider;
     }
 
     public static class Physics
@@ -101,7 +97,7 @@ namespace UnityEngine
                 }
                 if (miss || inside || enter >= best) continue;
                 best = enter;
-                hit = new RaycastHit { point = origin + direction * enter, distance = enter, collider = c };
+                hit = new RaycastHit { point = origin + direction * enter };
             }
             return best < float.MaxValue;
         }
@@ -147,8 +143,8 @@ namespace UnityEngine
                     var relative = Velocity(ra) - Velocity(rb);
                     if (least > 0f) Separate(a, b, Dynamic(ra) ? ra : null, Dynamic(rb) ? rb : null, depth);
                     if (contacts.Contains((a, b))) continue;
-                    Engine.Send(a.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = relative, collider = b });
-                    Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = -relative, collider = a });
+                    Engine.Send(a.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = relative });
+                    Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = -relative });
                 }
             contacts = touching;
         }
@@ -165,7 +161,6 @@ namespace UnityEngine
         {
             if (ra == null && rb == null) return;
             int k = depth.x < depth.y ? (depth.x < depth.z ? 0 : 2) : (depth.y < depth.z ? 1 : 2);
-            if (depth[k] <= 0f) return;
             float away = (a.Min[k] + a.Max[k]) < (b.Min[k] + b.Max[k]) ? -1f : 1f;
             float share = ra != null && rb != null ? 0.5f : 1f;
             if (ra != null) Push(ra, k, away, depth[k] * share);
