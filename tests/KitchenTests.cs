@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -7,7 +6,7 @@ public class KitchenTests : Game
 {
     static float Yaw(Transform t) => t.rotation.eulerAngles.y;
     static Rigidbody Body => AB.GetComponent<Rigidbody>();
-    static int Sentence => Field<int>(AB.GetComponent<ABController>().GetComponent<ABController>() is var ab ? Field<PinkieSpeech>(ab, "pinkieSpeech") : null, "sentenceID");
+    static int Sentence => Field<int>(Object.FindFirstObjectByType<PinkieSpeech>(), "sentenceID");
 
     [Fact]
     public void WalkingFollowsTheKeysTurnsAndSlidesOnceWhenStopping()
@@ -86,8 +85,9 @@ public class KitchenTests : Game
         Assert.Contains("holds nothing", Use(9, -8));
         Assert.Contains("face UpEyes, holds bowl []", Use(4, -8));
         Assert.Equal(2, Sentence);
-        Assert.Contains("holds bowl []", Use(4, 8));
-        Assert.Contains("oven: idle, empty", Holds.Length > 0 ? Run("wait 1") : "");
+        string oven = Use(4, 8);
+        Assert.Contains("holds bowl []", oven);
+        Assert.Contains("oven: idle, empty", oven);
         string egg = Use(9, -8);
         Assert.Contains("holds bowl [egg]", egg);
         Assert.Contains("EggPackParticles, EggPack sound", egg);
@@ -152,9 +152,9 @@ public class KitchenTests : Game
     {
         EnterGame();
         Place(2, -20);
-        bool back = false;
-        for (int i = 0; i < 40 && !back; i++) back = Run("wait 10") != null && Mathf.Abs(At.z + 4) < 0.1f && At.y > 5f;
-        Assert.True(back);
+        for (int i = 0; i < 40 && !(Mathf.Abs(At.z + 4) < 0.1f && At.y > 5f); i++) Run("wait 10");
+        Assert.Equal(-4f, At.z, 1);
+        Assert.True(At.y > 5f);
     }
 
     [Fact]
