@@ -22,6 +22,7 @@ public abstract class Game
         (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
     protected static GameObject AB => Scenes.Applebloom;
+    protected static int Sentence => Field<int>(Object.FindFirstObjectByType<PinkieSpeech>(), "sentenceID");
     protected static Vector3 At => AB.transform.position;
     protected static string Holds => Run("wait 1").Split('\n').First(l => l.StartsWith("Applebloom"));
     protected static Vector4 Face => Scenes.FaceMaterial.GetVector("_Offset");

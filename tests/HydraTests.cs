@@ -6,7 +6,6 @@ using Xunit;
 public class HydraTests : Game
 {
     static ABController Controller => AB.GetComponent<ABController>();
-    static int Sentence => Field<int>(Object.FindFirstObjectByType<PinkieSpeech>(), "sentenceID");
     static HydraManager Manager => Object.FindFirstObjectByType<HydraManager>();
     static int Hunger(HydraController head) => Field<int>(head, "hunger");
     static Transform Target(HydraController head) => Field<Transform>(head, "Target");

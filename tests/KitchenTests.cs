@@ -6,7 +6,6 @@ public class KitchenTests : Game
 {
     static float Yaw(Transform t) => t.rotation.eulerAngles.y;
     static Rigidbody Body => AB.GetComponent<Rigidbody>();
-    static int Sentence => Field<int>(Object.FindFirstObjectByType<PinkieSpeech>(), "sentenceID");
 
     [Fact]
     public void WalkingFollowsTheKeysTurnsAndSlidesOnceWhenStopping()

@@ -79,8 +79,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component, new()
         {
-            var c = new T();
-            Attach(c);
+            var c = (T)AddComponent(typeof(T));
             Engine.InitSerialized(c);
             if (activeInHierarchy) Engine.Awake(c);
             return c;
