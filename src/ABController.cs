@@ -104,6 +104,8 @@ public class ABController : MonoBehaviour
                 cutScene.Pause();
             }
         }
+        // While paused, a click on the pause menu or a jump key does not act behind it.
+        if (Pause.activeSelf) return;
 
         if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.LeftControl))
         {
@@ -281,6 +283,7 @@ public class ABController : MonoBehaviour
     {
         StartDisable = true;
         MusicSource.Stop();
+        MusicSource.clip = null;
         pinkieSpeech.SetSentence(8, 1);
         // A limit of 0 stops the camera yawing toward positive offsets during the ending, ahead of
         // the 10 s fade.
@@ -400,9 +403,10 @@ public class ABController : MonoBehaviour
         }
         else
         {
-            // The slide sound plays once per stop, when the Animator is in the "Stop" clip.
+            // The slide sound plays once per stop, when the Animator is in the "Stop" clip; a
+            // disabled Animator (the ragdoll) has no clip.
             // canSlide is re-armed as soon as there is movement input again.
-            if(canSlide && anim.GetCurrentAnimatorClipInfo(0)[0].clip.name == "Stop")
+            if(canSlide && anim.enabled && anim.GetCurrentAnimatorClipInfo(0)[0].clip.name == "Stop")
             {
                 AudioSource.PlayClipAtPoint(SlideSound, transform.position);
                 canSlide = false;

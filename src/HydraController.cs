@@ -237,6 +237,7 @@ public class HydraController : MonoBehaviour
                     if (hunger == 0)
                     {
                         Origin.GetComponent<HydraFaceControll>().SatisfiedFace();
+                        CancelInvoke("CloseMouth");
                         CloseMouth();
                         Manager.SatisfiedHydra(ID);
                     }

@@ -15,9 +15,7 @@ public class HydraFaceControll : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Sets mainTextureOffset, while the blink below writes "_Offset"; these are separate
-        // properties.
-        FaceMaterial.mainTextureOffset = Vector2.zero;
+        FaceMaterial.SetVector("_Offset", Vector2.zero);
     }
 
     // Update is called once per frame

@@ -132,8 +132,8 @@ public class IKDP : MonoBehaviour
             jointsToTarget = Target.position - Joint[JointCount - 1].position;
             distanceToTarget += Mathf.Abs(DotProduct(EndJoint, jointsToTarget));
         }
-        // This averages over JointCount - 2, so a chain of two joints divides by zero.
-        distanceToTarget /= JointCount - 2;
+        // The average over the JointCount - 1 joints summed above.
+        distanceToTarget /= JointCount - 1;
         if (distanceToTarget <= Tolerance / 10f)
         {
             return;

@@ -47,7 +47,9 @@ public class MixerControll : MonoBehaviour
         anim.SetBool("Work", true);
         partice.Play();
         if(!sound.isPlaying) sound.Play();
-        // Calling SetBowl again before this fires queues a second MakeReady.
+        // A MakeReady still due for a bowl that was pulled off is dropped, and its ready mark too.
+        CancelInvoke("MakeReady");
+        isReady = false;
         Invoke("MakeReady", 5f);
     }
 

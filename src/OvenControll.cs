@@ -59,11 +59,12 @@ public class OvenControll : MonoBehaviour
 
     public void CheckPan() {
         // A pan removed from PanPoint by other code counts as taken; its baked cupcakes are hidden
-        // and the oven resets.
+        // and the oven resets, its bake no longer due.
         if(PanPoint.childCount == 0 && Pan != null) {
             Pan.transform.Find("BakedCupcakes").gameObject.SetActive(false);
             Pan = null;
             isReady = false;
+            CancelInvoke("MakeReady");
         }
     }
 }

@@ -159,8 +159,9 @@ public class PinkieSpeech : MonoBehaviour
     /// </summary>
     public void SetSentence(int id, int face = 1){
         if (id == 0){
-            // Saves the sentence so it can resume after the interrupt ends.
-            lastsentenceID = sentenceID;
+            // Saves the sentence so it can resume after the interrupt ends; a second interrupt
+            // keeps the one already saved.
+            if (lastsentenceID == -1) lastsentenceID = sentenceID;
             Speach.SetActive(true);
             sentenceID = id;
             lineID = 0;

@@ -15,6 +15,17 @@ public abstract class Game
 
     protected static string Run(params string[] lines) => string.Concat(lines.Select(Host.Run));
 
+    /// <summary>The script exceptions that the engine logs while it plays.</summary>
+    protected static string Errors(System.Action play)
+    {
+        var log = new System.IO.StringWriter();
+        var stderr = System.Console.Error;
+        System.Console.SetError(log);
+        try { play(); }
+        finally { System.Console.SetError(stderr); }
+        return log.ToString();
+    }
+
     /// <summary>From the menu into the Game scene, with the fade cleared.</summary>
     protected static void EnterGame() => Run("click Start", "wait 130");
 

@@ -83,6 +83,7 @@ public class HydraTests : Game
         StartHydra();
         var head = Scenes.Heads[2];
         var pan = Field<List<Transform>>(Manager, "ObjectsToGrab")[1];
+        Object.FindFirstObjectByType<OvenControll>().SetPan(pan.gameObject);
         head.SetTarget(pan, pan.name);
         Assert.Contains("catch", RunUntil(() => pan.parent == head.transform, 600));
         Assert.Equal("WanderingPoint", Target(head).tag);
@@ -90,6 +91,8 @@ public class HydraTests : Game
         Assert.Null(pan.parent);
         Assert.Contains(Field<List<Transform>>(Manager, "WanderingPosition"), point => Vector3.Distance(point.position, head.transform.position) < 4f);
         Assert.False(pan.GetComponent<Rigidbody>().isKinematic);
+        // Taken from the oven before it was baked: no bake is left due.
+        Assert.Empty(Errors(() => Run("wait 300")));
     }
 
     [Fact]
@@ -132,6 +135,11 @@ public class HydraTests : Game
         Use(0, 8);
         Assert.Contains("plate of 8 cupcakes", Run("Mouse0 1"));
         Run("wait 480");
+        Run("Escape 1");
+        string paused = Run("Mouse0 1", "Space 1");
+        Assert.Contains("plate of 8 cupcakes", paused);
+        Assert.DoesNotContain("jump", paused);
+        Run("Escape 1");
 
         string first = Run("Mouse0 1");
         Assert.Contains("plate of 7 cupcakes", first);
@@ -176,6 +184,7 @@ public class HydraTests : Game
         Assert.Equal(-0.34f, face.GetVector("_Offset").y, 3);
 
         Run("wait 240");
+        Assert.Equal(0f, head.transform.localPosition.y, 3);
         var closed = Scenes.Heads.First(h => !h.isOpenMouth() && Hunger(h) > 0);
         face = Field<Material>(Field<Transform>(closed, "Origin").GetComponent<HydraFaceControll>(), "FaceMaterial");
         Feed(closed);

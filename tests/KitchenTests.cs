@@ -126,10 +126,14 @@ public class KitchenTests : Game
         EnterGame();
         Use(4, -8);
         Place(2, -4, 30);
-        string fall = "";
-        for (int i = 0; i < 300 && !Body.isKinematic; i++) fall += Run("wait 1");
+        string fall = "", down = "";
+        Assert.Empty(Errors(() =>
+        {
+            for (int i = 0; i < 300 && !Body.isKinematic; i++) fall += Run("W 1");
+            down = Run("wait 10");
+        }));
         Assert.Contains("fall", fall);
-        Assert.Contains("down, face Dizzy, holds nothing", Run("wait 10"));
+        Assert.Contains("down, face Dizzy, holds nothing", down);
         Assert.Equal(0, Sentence);
         Assert.True(Scenes.Faces[1].activeSelf);
         Assert.True(Camera.main.GetComponent<CameraFolowing>().isShaking);
@@ -190,6 +194,12 @@ public class KitchenTests : Game
         Assert.Equal(3, Sentence);
         Assert.False(Scenes.Bubble.activeSelf);
         Assert.True(Scenes.Faces[0].activeSelf);
+
+        speech.SetSentence(0);
+        Run("wait 5");
+        speech.SetSentence(0);
+        Run("wait 60");
+        Assert.Equal(3, Sentence);
     }
 
     [Fact]

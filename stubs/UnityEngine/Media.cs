@@ -87,15 +87,14 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
 
-        /// <summary>The current clip is named after the last bool set true that still is, else "Idle".</summary>
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
+        /// <summary>The current clip is named after the last bool set true that still is, else "Idle"; none while disabled.</summary>
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => !enabled ? new AnimatorClipInfo[0] :
             new[] { new AnimatorClipInfo { clip = new AnimationClip { name = trueBools.LastOrDefault() ?? "Idle" } } };
     }
 
     public class Material : Object
     {
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-        public Vector2 mainTextureOffset;
         public void SetVector(string name, Vector4 value) => vectors[name] = value;
         public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
     }

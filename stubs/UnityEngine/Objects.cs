@@ -133,6 +133,7 @@ namespace UnityEngine
         /// <summary>Calls the method by name after t seconds of scaled time.</summary>
         public void Invoke(string methodName, float t) => Engine.Invoke(this, methodName, t);
         public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
     }
 
     public class Transform : Component
