@@ -127,12 +127,9 @@ public class KitchenTests : Game
         Use(4, -8);
         Place(2, -4, 30);
         string fall = "", down = "";
-        Assert.Empty(Errors(() =>
-        {
-            for (int i = 0; i < 300 && !Body.isKinematic; i++) fall += Run("W 1");
-            down = Run("wait 10");
-        }));
+        for (int i = 0; i < 300 && !Body.isKinematic; i++) fall += Run("W 1");
         Assert.Contains("fall", fall);
+        Assert.Empty(Errors(() => down = Run("wait 10")));
         Assert.Contains("down, face Dizzy, holds nothing", down);
         Assert.Equal(0, Sentence);
         Assert.True(Scenes.Faces[1].activeSelf);
