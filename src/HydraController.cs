@@ -131,8 +131,7 @@ public class HydraController : MonoBehaviour
 
     public bool HasTarget()
     {
-        // The non-short-circuit | evaluates both sides; the result is the same as ||.
-        return Target != null | GrabedItem!=null;
+        return Target != null || GrabedItem != null;
     }
 
     private void DisableGrab()
