@@ -50,9 +50,9 @@ public class OvenControll : MonoBehaviour
     public GameObject GetPan() {
         if (isReady && Pan != null) {
             isReady = false;
-            GameObject re = Pan;
+            GameObject pan = Pan;
             Pan = null;
-            return re;
+            return pan;
         }
         return null;
     }
