@@ -39,17 +39,17 @@ public class IKDP : MonoBehaviour
     }
     void Start()
     {
-        int JCount = Joint.Length;
-        AltitudeX = new Vector3[JCount - 1];
-        AltitudeY = new Vector3[JCount - 1];
-        AltitudeZ = new Vector3[JCount - 1];
+        int JointCount = Joint.Length;
+        AltitudeX = new Vector3[JointCount - 1];
+        AltitudeY = new Vector3[JointCount - 1];
+        AltitudeZ = new Vector3[JointCount - 1];
         SetAltitudeValue();
     }
 
     void Update()
     {
-        int JC = Joint.Length;
-        for (int i = 0; i < JC - 1; i++)
+        int JointCount = Joint.Length;
+        for (int i = 0; i < JointCount - 1; i++)
         {
             HEndCoordinate(i);
         }
@@ -77,9 +77,8 @@ public class IKDP : MonoBehaviour
     /// Rewrites an Euler triple in which y and z are both about 180 into the equivalent form with
     /// smaller y and z, mirroring x around 90 or 270.
     /// </summary>
-    private Vector3 EulerVec(Vector3 Evec)
+    private Vector3 EulerVec(Vector3 eVec)
     {
-        var eVec = Evec;
         if (eVec.y >= 359f)
         {
             eVec.y = 0f;
@@ -155,8 +154,8 @@ public class IKDP : MonoBehaviour
                 float futureDistance = VectorsOffset(Joint[JointCount - 1].position, Target.position);
                 JointRot.x -= s * Time.deltaTime * Smooth;
                 Joint[i].localRotation = Quaternion.Euler(JointRot);
-                // The sign is 0 if the distance did not change, and then the joint is left as it
-                // was.
+                // Mathf.Sign(0) is 1, so if the distance did not change the joint still steps in
+                // the trial direction.
                 s *= (int)Mathf.Sign(currentDistance - futureDistance);
                 JointRot.x += s * Time.deltaTime * Smooth * Speed;
                 Joint[i].localRotation = Quaternion.Euler(JointRot);
